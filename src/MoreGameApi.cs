@@ -14,7 +14,7 @@ public class MoreGameApi : MonoBehaviour
     string url = string.Empty;
     string device = string.Empty;
     string[] data;
-    public List<Details> AppDetails;
+    public List<StaticDetails> AppDetails;
     public static MoreGameApi Instance;
     bool InternetConnection;
     public GameObject MoreGameButton;
@@ -37,7 +37,7 @@ public class MoreGameApi : MonoBehaviour
         }
         else if (PlayerPrefs.HasKey("MoreGameList"))
         {
-            AppDetails = Prefs.LoadJson<List<Details>>("MoreGameList");
+            AppDetails = Prefs.LoadJson<List<StaticDetails>>("MoreGameList");
             MoreGameDataController.instance.DownloadData();
             MoreGameButton.SetActive(true);
         }
@@ -63,7 +63,7 @@ public class MoreGameApi : MonoBehaviour
                 // Records are split on '#' and fields on '|'. Each record needs at least three
                 // fields.
                 data = www.text.ToString().Split('#');
-                AppDetails = new List<Details>();
+                AppDetails = new List<StaticDetails>();
                 // count only advances for kept entries, so No runs 0..n-1 without gaps.
                 // DownloadData uses it as a child index.
                 int count = 0;
@@ -72,13 +72,13 @@ public class MoreGameApi : MonoBehaviour
                     string[] InnerData = eachdata.Split('|');
                     if (!IsSelfAndroid(InnerData[1].Trim()))
                     {
-                        Details detail = new Details(count, InnerData[0].Trim(), InnerData[1].Trim(), InnerData[2].Trim());
+                        StaticDetails detail = new StaticDetails(count, InnerData[0].Trim(), InnerData[1].Trim(), InnerData[2].Trim());
                         AppDetails.Add(detail);
                         count++;
                     }
                 }
                
-                Prefs.SaveJson<List<Details>>("MoreGameList", AppDetails);
+                Prefs.SaveJson<List<StaticDetails>>("MoreGameList", AppDetails);
                 MoreGameDataController.instance.DownloadData();
                 MoreGameButton.SetActive(true);
             }

@@ -182,6 +182,16 @@ public class MoreGameDataController : MonoBehaviour
     public void Button_Native_Share()
     {
         ClickSound.Play();
+        // Shares this game's store link through a send intent, each Java reference released after.
+        AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", "android.intent.action.SEND");
+        intent.Call<AndroidJavaObject>("setType", "text/plain").Dispose();
+        intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.TEXT", "https://play.google.com/store/apps/details?id=com.zalberen.vr.soccer.header").Dispose();
+        currentActivity.Call("startActivity", intent);
+        unity.Dispose();
+        currentActivity.Dispose();
+        intent.Dispose();
     }
 
     public void Close()
