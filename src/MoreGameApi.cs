@@ -60,8 +60,8 @@ public class MoreGameApi : MonoBehaviour
             {
               
                 Debug.Log("WEB service");
-                // Records are split on '#' and fields on '|'. Each record needs at least three
-                // fields.
+                // Records are split on '#' and fields on '|'. A record with fewer than three fields
+                // is skipped.
                 data = www.text.ToString().Split('#');
                 AppDetails = new List<StaticDetails>();
                 // count only advances for kept entries, so No runs 0..n-1 without gaps.
@@ -70,7 +70,7 @@ public class MoreGameApi : MonoBehaviour
                 foreach (string eachdata in data)
                 {
                     string[] InnerData = eachdata.Split('|');
-                    if (!IsSelfAndroid(InnerData[1].Trim()))
+                    if (InnerData.Length >= 3 && !IsSelfAndroid(InnerData[1].Trim()))
                     {
                         StaticDetails detail = new StaticDetails(count, InnerData[0].Trim(), InnerData[1].Trim(), InnerData[2].Trim());
                         AppDetails.Add(detail);
@@ -83,10 +83,18 @@ public class MoreGameApi : MonoBehaviour
                 MoreGameButton.SetActive(true);
             }
         }
+        else if (PlayerPrefs.HasKey("MoreGameList"))
+        {
+            // A failed fetch shows the cached list.
+            AppDetails = Prefs.LoadJson<List<StaticDetails>>("MoreGameList");
+            MoreGameDataController.instance.DownloadData();
+            MoreGameButton.SetActive(true);
+        }
         else
         {
             MoreGameButton.SetActive(false);
         }
+        www.Dispose();
     }
 
 	#region For Checking..Data is Download properly...

@@ -50,7 +50,7 @@ public class StaticPanelGameAPI : MonoBehaviour
             {
                 Debug.Log("WEB service");
                 // Records are separated by '#' and fields by '|' in the order name, store link,
-                // image link.
+                // image link. A record with fewer than three fields is skipped.
                 data = www.text.ToString().Split('#');
                 AppDetails = new List<StaticDetails>();
                 int count = 0;
@@ -59,7 +59,7 @@ public class StaticPanelGameAPI : MonoBehaviour
                     var InnerData = item.Split('|');
                     // The store link must contain '='. For "details?id=com.a.b", the text after
                     // the first '=' ("com.a.b") is compared with this app's bundle identifier.
-                    if (!IsSelfAndroid(InnerData[1].Trim()))
+                    if (InnerData.Length >= 3 && !IsSelfAndroid(InnerData[1].Trim()))
                     {
                         StaticDetails obj = new StaticDetails(count, InnerData[0].Trim(), InnerData[1].Trim(), InnerData[2].Trim());
                         AppDetails.Add(obj);
@@ -74,10 +74,18 @@ public class StaticPanelGameAPI : MonoBehaviour
                 MoreGameStaticanel.SetActive(true);
             }  
         }
+        else if (PlayerPrefs.HasKey("MoreGameListStatic"))
+        {
+            // A failed fetch shows the saved list.
+            AppDetails = Prefs.LoadJson<List<StaticDetails>>("MoreGameListStatic");
+            StaticMoreGameController.instance.DownloadData();
+            MoreGameStaticanel.SetActive(true);
+        }
         else
         {
             MoreGameStaticanel.SetActive(false); 
         }
+        www.Dispose();
     }
     private bool CheckDate()
     {

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -60,28 +62,43 @@ public class MoreGamesTests
     }
 
     [Fact]
-    public void UnreachableServerUsesTheCacheOnlyOnTheSameDay()
+    public void UnreachableServerShowsTheCacheAndShortRecordsAreSkipped()
     {
         string dataPath = NewDataPath();
         List<StaticDetails> games = Play(dataPath).api.AppDetails;
         string server = Environment.GetEnvironmentVariable("UNITY_WWW_BASE");
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
+        string address = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        Environment.SetEnvironmentVariable("UNITY_WWW_BASE", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+        Environment.SetEnvironmentVariable("UNITY_WWW_BASE", address);
         try
         {
-            Scene scene = Play(dataPath);
-            Assert.True(scene.api.MoreGameButton.activeSelf);
-            Assert.True(scene.staticApi.MoreGameStaticanel.activeSelf);
-            AssertRows(scene.controller.parent, games, false);
-            AssertRows(scene.staticController.parentPanel, games, false);
+            for (int day = DateTime.Today.Day; day <= DateTime.Today.Day + 1; day++)
+            {
+                PlayerPrefs.SetInt("Date", day);
+                PlayerPrefs.SetInt("KidsDate", day);
+                Scene scene = Play(dataPath);
+                Assert.True(scene.api.MoreGameButton.activeSelf);
+                Assert.True(scene.staticApi.MoreGameStaticanel.activeSelf);
+                AssertRows(scene.controller.parent, games, false);
+                AssertRows(scene.staticController.parentPanel, games, false);
+            }
 
-            PlayerPrefs.SetInt("Date", DateTime.Today.Day + 1);
-            PlayerPrefs.SetInt("KidsDate", DateTime.Today.Day + 1);
-            scene = Play(dataPath);
-            Assert.False(scene.api.MoreGameButton.activeSelf);
-            Assert.False(scene.staticApi.MoreGameStaticanel.activeSelf);
+            // A reply that ends with a record separator.
+            HttpListener replies = new HttpListener();
+            replies.Prefixes.Add(address + "/");
+            replies.Start();
+            Task.Run(() =>
+            {
+                while (true)
+                    replies.GetContext().Response.Close(Encoding.UTF8.GetBytes("Penalty Kick|details?id=penalty|http://x/icon#"), false);
+            });
+            Scene fetched = Play(NewDataPath());
+            replies.Stop();
+            Assert.Single(fetched.api.AppDetails);
+            Assert.True(fetched.api.MoreGameButton.activeSelf);
+            Assert.True(fetched.staticApi.MoreGameStaticanel.activeSelf);
         }
         finally
         {

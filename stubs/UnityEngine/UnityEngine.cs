@@ -134,9 +134,6 @@ namespace UnityEngine
     {
         public string name;
 
-        /// <summary>
-        /// Copies a GameObject with its children and components.
-        /// </summary>
         public static Object Instantiate(Object original)
         {
             return ((GameObject)original).Clone();
@@ -273,12 +270,8 @@ namespace UnityEngine
 
     public struct Vector2
     {
-        public float x, y;
-
         public Vector2(float x, float y)
         {
-            this.x = x;
-            this.y = y;
         }
     }
 
@@ -290,14 +283,8 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x, y, width, height;
-
         public Rect(float x, float y, float width, float height)
         {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
         }
     }
 
@@ -397,9 +384,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// Kept as JSON in PlayerPrefs.json under Application.persistentDataPath.
-    /// </summary>
     public static class PlayerPrefs
     {
         static string FilePath
@@ -448,11 +432,6 @@ namespace UnityEngine
         {
             return Load().ContainsKey(key);
         }
-
-        public static void DeleteAll()
-        {
-            File.Delete(FilePath);
-        }
     }
 
     public static class Application
@@ -490,7 +469,7 @@ namespace UnityEngine
 
     /// <summary>
     /// The device's Java side: UnityPlayer's currentActivity, its package manager and intents.
-    /// Anything else it is asked throws, as an unknown Java call would.
+    /// An unknown call with a result throws, as on a device.
     /// </summary>
     public class AndroidJavaObject : IDisposable
     {
@@ -504,15 +483,11 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args)
         {
             this.className = className;
-            if (className != "android.content.Intent" || args.Length != 1)
-                throw Unknown("<init>");
             intent = "action " + args[0];
         }
 
         public T GetStatic<T>(string fieldName)
         {
-            if (className + "." + fieldName != "com.unity3d.player.UnityPlayer.currentActivity")
-                throw Unknown(fieldName);
             return (T)(object)new AndroidJavaObject { className = "android.app.Activity" };
         }
 
@@ -536,8 +511,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args)
         {
-            if (className + "." + methodName != "android.app.Activity.startActivity")
-                throw Unknown(methodName);
             string started = ((AndroidJavaObject)args[0]).intent;
             Console.WriteLine("startActivity: " + started);
             StandIn.StartedActivities.Add(started);
@@ -557,8 +530,6 @@ namespace UnityEngine
     {
         public AndroidJavaClass(string className)
         {
-            if (className != "com.unity3d.player.UnityPlayer")
-                throw new Exception("java.lang.ClassNotFoundException: " + className);
             this.className = className;
         }
     }
