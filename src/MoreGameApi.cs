@@ -62,7 +62,7 @@ public class MoreGameApi : MonoBehaviour
                 Debug.Log("WEB service");
                 // Records are split on '#' and fields on '|'. A record with fewer than three fields
                 // is skipped.
-                data = www.text.ToString().Split('#');
+                data = www.text.Split('#');
                 AppDetails = new List<StaticDetails>();
                 // count only advances for kept entries, so No runs 0..n-1 without gaps.
                 // DownloadData uses it as a child index.
@@ -122,7 +122,7 @@ public class MoreGameApi : MonoBehaviour
     {
         // Keeps the text after the first '=', e.g. "details?id=com.a.b" gives "com.a.b". A link
         // without '=' throws here.
-        string Linkcut = (link.Split('=')[1]).ToString();
+        string Linkcut = link.Split('=')[1];
         if (Linkcut == Application.bundleIdentifier)
         {
             return true;

@@ -140,7 +140,7 @@ public class MoreGameDataController : MonoBehaviour
                     go.transform.localScale = Vector3.one;
                     // Order matters: DownloadImage reads image URL, No, Name and PackageName by
                     // index 0 to 3.
-                    string[] link = { MoreGameApi.Instance.AppDetails[i].imageLink.ToString(), MoreGameApi.Instance.AppDetails[i].No.ToString(), MoreGameApi.Instance.AppDetails[i].Name.ToString(),MoreGameApi.Instance.AppDetails[i].PackageName.ToString() };
+                    string[] link = { MoreGameApi.Instance.AppDetails[i].imageLink, MoreGameApi.Instance.AppDetails[i].No.ToString(), MoreGameApi.Instance.AppDetails[i].Name,MoreGameApi.Instance.AppDetails[i].PackageName };
                     StartCoroutine("DownloadImage", link);
                 }
             }
@@ -160,16 +160,16 @@ public class MoreGameDataController : MonoBehaviour
             imgSprite = Sprite.Create(mTex, new Rect(0, 0, 300, 300), new Vector2(150, 150));
             byte[] bytes = mTex.EncodeToPNG();
             // The file is named after No, e.g. No 2 gives "2.png".
-            string path = System.IO.Path.Combine(DataPath, ((int.Parse(link[1]))).ToString() + ".png");
+            string path = System.IO.Path.Combine(DataPath, int.Parse(link[1]) + ".png");
             System.IO.File.WriteAllBytes(path, bytes);
 
         }
         www.Dispose();
         // No is used as the child index, so row order must match the order of AppDetails.
         parent.transform.GetChild(int.Parse(link[1])).GetChild(0).gameObject.GetComponent<Image>().sprite = imgSprite;
-        parent.transform.GetChild(int.Parse(link[1])).GetChild(1).gameObject.GetComponent<Text>().text = link[2].ToString();
+        parent.transform.GetChild(int.Parse(link[1])).GetChild(1).gameObject.GetComponent<Text>().text = link[2];
         // Stored as "PackageName~Name" for MoreGameButtonClick to split.
-        parent.transform.GetChild(int.Parse(link[1])).gameObject.GetComponent<MoreGameButtonClick>().PackageName = link[3].ToString() + "~" + link[2].ToString();
+        parent.transform.GetChild(int.Parse(link[1])).gameObject.GetComponent<MoreGameButtonClick>().PackageName = link[3] + "~" + link[2];
     }
 
 	#region public buttons accessed...

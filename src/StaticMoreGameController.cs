@@ -45,7 +45,7 @@ public class StaticMoreGameController : MonoBehaviour
 
                     // Order matters: DownloadImage reads image URL, No, Name and PackageName by
                     // index 0 to 3.
-                    string[] link = { StaticPanelGameAPI.Instance.AppDetails[i].imageLink.ToString(), StaticPanelGameAPI.Instance.AppDetails[i].No.ToString(), StaticPanelGameAPI.Instance.AppDetails[i].Name.ToString(), StaticPanelGameAPI.Instance.AppDetails[i].PackageName.ToString() };
+                    string[] link = { StaticPanelGameAPI.Instance.AppDetails[i].imageLink, StaticPanelGameAPI.Instance.AppDetails[i].No.ToString(), StaticPanelGameAPI.Instance.AppDetails[i].Name, StaticPanelGameAPI.Instance.AppDetails[i].PackageName };
                     StartCoroutine("DownloadImage", link);
                 }
             }
@@ -65,15 +65,15 @@ public class StaticMoreGameController : MonoBehaviour
             imgSprite = Sprite.Create(mTex, new Rect(0, 0, 300, 300), new Vector2(150, 150));
             byte[] bytes = mTex.EncodeToPNG();
             // The file is named after No, e.g. No 2 gives "2.png".
-            string path = System.IO.Path.Combine(DataPath, ((int.Parse(link[1]))).ToString() + ".png");
+            string path = System.IO.Path.Combine(DataPath, int.Parse(link[1]) + ".png");
             System.IO.File.WriteAllBytes(path, bytes);
 
         }
         www.Dispose();
         // No is used as the child index, so rows must be created in AppDetails order.
         parentPanel.transform.GetChild(int.Parse(link[1])).GetChild(0).gameObject.GetComponent<Image>().sprite = imgSprite;
-        parentPanel.transform.GetChild(int.Parse(link[1])).GetChild(1).gameObject.GetComponent<Text>().text = link[2].ToString();
+        parentPanel.transform.GetChild(int.Parse(link[1])).GetChild(1).gameObject.GetComponent<Text>().text = link[2];
         // Stored as "PackageName~Name" for MoreGameButtonClick to split.
-        parentPanel.transform.GetChild(int.Parse(link[1])).gameObject.GetComponent<MoreGameButtonClick>().PackageName = link[3].ToString() + "~" + link[2].ToString();
+        parentPanel.transform.GetChild(int.Parse(link[1])).gameObject.GetComponent<MoreGameButtonClick>().PackageName = link[3] + "~" + link[2];
     }
 }

@@ -51,7 +51,7 @@ public class StaticPanelGameAPI : MonoBehaviour
                 Debug.Log("WEB service");
                 // Records are separated by '#' and fields by '|' in the order name, store link,
                 // image link. A record with fewer than three fields is skipped.
-                data = www.text.ToString().Split('#');
+                data = www.text.Split('#');
                 AppDetails = new List<StaticDetails>();
                 int count = 0;
                 foreach (var item in data)
@@ -100,7 +100,7 @@ public class StaticPanelGameAPI : MonoBehaviour
     }
     bool IsSelfAndroid(string link)
     {
-        var data = link.Split('=')[1].ToString();
+        var data = link.Split('=')[1];
         if (data == Application.bundleIdentifier)
         {
             return true;
