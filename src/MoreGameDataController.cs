@@ -135,7 +135,7 @@ public class MoreGameDataController : MonoBehaviour
             {
                 for (int i = 0; i < MoreGameApi.Instance.AppDetails.Count; i++)
                 {
-                    GameObject go = (GameObject)Instantiate(GamePrefab);
+                    GameObject go = Instantiate(GamePrefab);
                     go.transform.SetParent(parent.transform);
                     go.transform.localScale = Vector3.one;
                     // Order matters: DownloadImage reads image URL, No, Name and PackageName by

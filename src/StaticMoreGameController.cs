@@ -39,7 +39,7 @@ public class StaticMoreGameController : MonoBehaviour
             {
                 for (int i = 0; i < StaticPanelGameAPI.Instance.AppDetails.Count; i++)
                 {
-                    GameObject go = (GameObject)Instantiate(staticPrefab);
+                    GameObject go = Instantiate(staticPrefab);
                     go.transform.SetParent(parentPanel.transform);
                     go.transform.localScale = Vector3.one;
 

@@ -134,9 +134,9 @@ namespace UnityEngine
     {
         public string name;
 
-        public static Object Instantiate(Object original)
+        public static T Instantiate<T>(T original) where T : Object
         {
-            return ((GameObject)original).Clone();
+            return (T)(Object)(original as GameObject).Clone();
         }
     }
 
