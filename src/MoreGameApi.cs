@@ -31,7 +31,7 @@ public class MoreGameApi : MonoBehaviour
 
         // A changed day forces a fresh fetch. On the same day the cache is used, and with no cache
         // it fetches anyway.
-        if (CheckDate()==true)
+        if (CheckDate())
         {
             StartCoroutine("StartToCallApi");
         }

@@ -47,7 +47,7 @@ public class MoreGameDataController : MonoBehaviour
         Versioncode.text = "Version - " + Application.version;
 
         // tips is the Text on the first child of the first child of MoreGameButton.
-        tips = MoreGameApi.Instance.MoreGameButton.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>();
+        tips = MoreGameApi.Instance.MoreGameButton.transform.GetChild(0).GetChild(0).gameObject.GetComponent<Text>();
     }
 
     public void click()
@@ -92,7 +92,6 @@ public class MoreGameDataController : MonoBehaviour
         UserIsInPress = false;
         StopCoroutine(cr);
         StartCoroutine("SetHintForParentButton");
-        return;
     }
 
     /// <summary>
