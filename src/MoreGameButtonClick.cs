@@ -16,10 +16,10 @@ public class MoreGameButtonClick : MonoBehaviour
     {
         bool isNotInstalled = false;
         // PackageName is "link~name" as written by DownloadImage. The part before '~' is the link.
-        string Name = PackageName.Split('~')[0];
+        string link = PackageName.Split('~')[0];
 
         // The package id is the text after the first '=' of the link.
-        string Linkcut = Name.Split('=')[1];
+        string Linkcut = link.Split('=')[1];
         Debug.Log(Linkcut);
         AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");

@@ -100,8 +100,8 @@ public class StaticPanelGameAPI : MonoBehaviour
     }
     bool IsSelfAndroid(string link)
     {
-        var data = link.Split('=')[1];
-        if (data == Application.bundleIdentifier)
+        var Linkcut = link.Split('=')[1];
+        if (Linkcut == Application.bundleIdentifier)
         {
             return true;
         }
